@@ -10,7 +10,7 @@ namespace AldeNia.Launcher;
 /// </summary>
 internal static class DiscordLogin
 {
-    private const string BaseUrl = "https://login-server.example/discord";
+    private static string BaseUrl => LauncherPaths.DiscordLoginUrl;
     private static readonly TimeSpan Timeout = TimeSpan.FromMinutes(10);
 
     public sealed record Result(string Ticket, string Verifier);

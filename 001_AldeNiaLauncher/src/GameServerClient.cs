@@ -22,12 +22,12 @@ namespace AldeNia.Launcher;
 internal static class GameServerClient
 {
     // IP daná: nechytáme se toho, že se doména odkázala na jiné servery (search results).
-    private const string ServerHost = "203.0.113.10";
+    private static string ServerHost => LauncherPaths.GameServerAddress;
 
     // Public DNS name ultimately resolving to the IP above — lets us treat the same real host as one responder
     // even if a client reaches it through ISP DNS search-domain suffixing.
     private const string ServerHostName = "game-server.example";
-    private const int ServerPort = 7777;
+    private static int ServerPort => LauncherPaths.GameServerPort;
 
     /// <summary>The user cannot reach the game server at the moment.</summary>
     public sealed class UnreachableException : Exception

@@ -46,7 +46,7 @@ internal static class LauncherSelfUpdater
         timeout.CancelAfter(TimeSpan.FromSeconds(10));
         try
         {
-            var url = "https://updates.example/launcher/" + LauncherPaths.LauncherChannel + ".json";
+            var url = LauncherPaths.LauncherUrl + LauncherPaths.LauncherChannel + ".json";
             var manifest = await SignedDownload.GetVerifiedJsonAsync<LauncherManifest>(
                 Http, url, timeout.Token);
             // A file name with a slash or backslash is refused because it is appended to the
@@ -177,7 +177,7 @@ internal static class LauncherSelfUpdater
         var partial = target + ".part";
         try
         {
-            using (var response = await Http.GetAsync("https://updates.example/launcher/" + m.File,
+            using (var response = await Http.GetAsync(LauncherPaths.LauncherUrl + m.File,
                 HttpCompletionOption.ResponseHeadersRead, ct))
             {
                 response.EnsureSuccessStatusCode();

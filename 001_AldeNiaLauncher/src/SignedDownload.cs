@@ -17,9 +17,7 @@ internal static class SignedDownload
         await Task.WhenAll(body, sig);
 
         using var ecdsa = ECDsa.Create();
-        ecdsa.ImportSubjectPublicKeyInfo(
-            Convert.FromBase64String("MFkwEwYHKoZIzj0CAQYIKoZIzj0DAQcDQgAEJULBsV1hkWFOWtczlTV97TtU0/4rsJ5tp61KEC08Ph4uMvbg7DI5njdcenZ2AgNyJlDHxu1TyUSto55UjCCijA=="),
-            out _);
+        ecdsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String(LauncherPaths.UpdateSigningKey), out _);
 
         byte[] signature;
         try

@@ -93,8 +93,10 @@ public static class NickSymbols
                 continue;   // combining marks and anything that isn't a letter or a digit: dropped silently
 
             char lower = char.ToLowerInvariant(ch);
-            bool keep = LookAlikes.TryGetValue(lower, out char mapped)
-                || LookAlikes.TryGetValue(ch, out mapped);
+            // The character itself first, so an uppercase entry such as Σ→e is not shadowed by its
+            // lowercase form.
+            bool keep = LookAlikes.TryGetValue(ch, out char mapped)
+                || LookAlikes.TryGetValue(lower, out mapped);
             if (keep || IsPlain(ch) || !Symbols.Contains(ch))
                 sb.Append(keep ? mapped : lower);
         }
@@ -207,7 +209,7 @@ public static class NickSymbols
         ['ь'] = 'b',
         // Cyrillic letters that read as some other ASCII letter or digit.
         ['п'] = 'n', ['д'] = 'd', ['я'] = 'r',
-        ['з'] = '3',
+        ['з'] = 'e',   // reads as 3, and 3 itself reads as e
         // Digits and letters that read as another letter.
         ['0'] = 'o', ['1'] = 'l', ['i'] = 'l',
         // The leet numbers: 5 means S, 3 means E and so on.

@@ -5,7 +5,8 @@ public enum PetMode : byte
     Off = 0,
     FollowHero = 1,
     Fixed = 2,
-    Aggressive = 3
+    Aggressive = 3,
+    Defend = 4
 }
 
 public enum PetModeAction : byte
