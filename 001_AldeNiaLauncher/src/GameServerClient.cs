@@ -49,7 +49,7 @@ internal static class GameServerClient
         "ee5f7abd6981bb0255632cd8f49283451b4b18844d12040b44ee00f07b8fe2c6",
     ];
 
-    public readonly record struct ServerStatus(
+    public record struct ServerStatus(
         bool Online,
         bool Maintenance,
         /// <summary>Unix-second end of the maintenance window; 0 = unknown/none.</summary>
@@ -120,6 +120,114 @@ internal static class GameServerClient
             certificate != null && chain != null &&
             chain.ChainElements.Any(element =>
                 PinnedCaSha256.Contains(Convert.ToHexStringLower(SHA256.HashData(element.Certificate.RawData)))));
+
+    /// <summary>
+    /// One login, registration, session check or launch-ticket request. Throws only
+    /// UnreachableException (with the text to show) or OperationCanceledException.
+    /// </summary>
+    public static async Task<LauncherAuthResult> LauncherAuthAsync(LauncherAuthRequest request, CancellationToken ct)
+    {
+        request.Os = LauncherPaths.Platform;
+        request.DeviceId = DeviceId;
+        request.AcceptedTerms = Installer.AcceptedTermsVersion();
+        request.Language = LauncherLanguage.Current;
+        var (_, payload) = await ExchangeAsync(Opcodes.LauncherAuthRequest, request, Opcodes.LauncherAuthResult, ct);
+        LauncherAuthResult result = Read(payload, LauncherAuthResult.ReadFrom);
+        if (!result.Success)
+            result.ErrorMessage = RefusalText(result.ErrorMessage);
+        return result;
+    }
+
+    /// <summary>Server state for the status dot, the counters and the account; offline instead of
+    /// an error when the server cannot be reached.</summary>
+    public static async Task<ServerStatus> ProbeAsync(CancellationToken ct)
+    {
+        try
+        {
+            var request = new LauncherStatusRequest
+            {
+                SessionToken = LauncherSession.Token,
+                DeviceId = DeviceId,
+                Language = LauncherLanguage.Current,
+            };
+            var (hello, payload) = await ExchangeAsync(Opcodes.LauncherStatusRequest, request, Opcodes.LauncherStatusResult, ct);
+            LauncherStatusResult info = Read(payload, LauncherStatusResult.ReadFrom);
+            return new ServerStatus(true, hello.Maintenance, hello.MaintenanceEndUnixSeconds,
+                info.MayPlayDuringMaintenance, info.IsAdmin, info);
+        }
+        catch (UnreachableException)
+        {
+            return new ServerStatus(Online: false, Maintenance: false);
+        }
+    }
+
+    /// <summary>Connects over TLS, reads the server's hello, sends one request and reads its reply.</summary>
+    private static async Task<(ServerHello Hello, byte[] Payload)> ExchangeAsync(byte opcode, IWireMessage request,
+        byte replyOpcode, CancellationToken ct)
+    {
+        TcpClient client;
+        try
+        {
+            client = await ConnectAsync(ct);
+        }
+        catch (Exception e) when (!ct.IsCancellationRequested)
+        {
+            throw new UnreachableException(T.CannotReachServer.ToString(), e);
+        }
+        using (client)
+        {
+            using var reply = CancellationTokenSource.CreateLinkedTokenSource(ct);
+            reply.CancelAfter(ReplyTimeout);
+            try
+            {
+                await using var tls = new SslStream(client.GetStream(), false, ValidateServerCertificate);
+                await tls.AuthenticateAsClientAsync(new SslClientAuthenticationOptions { TargetHost = ServerHostName }, reply.Token);
+                var (helloOpcode, helloPayload) = await PacketFramer.ReadFrameAsync(tls, reply.Token);
+                if (helloOpcode != Opcodes.ServerHello)
+                    throw new UnreachableException(T.ServerUnexpected.ToString());
+                ServerHello hello = Read(helloPayload, ServerHello.ReadFrom);
+
+                using (var buffer = new MemoryStream())
+                {
+                    using (var writer = new BinaryWriter(buffer))
+                        request.WriteTo(writer);
+                    await PacketFramer.WriteFrameAsync(tls, opcode, buffer.ToArray(), reply.Token);
+                }
+                var (answerOpcode, payload) = await PacketFramer.ReadFrameAsync(tls, reply.Token);
+                if (answerOpcode != replyOpcode)
+                    throw new UnreachableException(T.ServerUnexpected.ToString());
+                return (hello, payload);
+            }
+            catch (Exception e) when (e is not UnreachableException && !ct.IsCancellationRequested)
+            {
+                // A refused certificate, a dropped connection or no reply in time all end here.
+                throw new UnreachableException(T.ConnectionLost.ToString(), e);
+            }
+        }
+    }
+
+    private static TMessage Read<TMessage>(byte[] payload, Func<BinaryReader, TMessage> read)
+    {
+        try
+        {
+            using var reader = new BinaryReader(new MemoryStream(payload));
+            return read(reader);
+        }
+        catch (Exception e) when (e is EndOfStreamException or IOException)
+        {
+            throw new UnreachableException(T.ServerUnexpected.ToString(), e);
+        }
+    }
+
+    /// <summary>A stable, anonymous id of this computer: a hash of its network hardware addresses.</summary>
+    private static string DeviceId => deviceId ??= Convert.ToHexStringLower(SHA256.HashData(
+        NetworkInterface.GetAllNetworkInterfaces()
+            .Where(n => n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+            .SelectMany(n => n.GetPhysicalAddress().GetAddressBytes())
+            .Concat(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName))
+            .ToArray()))[..32];
+
+    private static string? deviceId;
 
     /// <summary>
     /// Only server text starting exactly with "Too many" (ordinal, case-sensitive) is replaced by

@@ -9,6 +9,8 @@ using System.Text.Json.Serialization;
 
 namespace AldeNia.Launcher;
 
+internal enum UpdatePhase { Idle, Checking, Verifying, Downloading, Installing, Ready }
+
 /// <summary>
 /// Downloads, verifies and installs the game build described by the signed manifest, and starts it.
 /// </summary>

@@ -4,7 +4,6 @@ using System.Runtime.Versioning;
 using System.Text.Json;
 using Microsoft.Win32;
 using Avalonia.Platform;
-using AldeNia.Shared.Loc;
 
 namespace AldeNia.Launcher;
 
@@ -132,7 +131,7 @@ internal static class Installer
         if (OperatingSystem.IsMacOS()) { await InstallMacAsync(desktopShortcut, progress, ct); return; }
         Directory.CreateDirectory(InstallDir);
         string target = InstalledExe;
-        LauncherManifest? update = await LauncherSelfUpdater.CheckAsync(ct, force: false);
+        LauncherManifest? update = await LauncherSelfUpdater.CheckAsync(ct, anyVersion: false);
         // The download is tried only when a manifest came back. A null result or a failed verified
         // download falls through to copying the running executable.
         bool copied = update != null && await LauncherSelfUpdater.DownloadVerifiedAsync(update, target, progress, ct);
@@ -165,7 +164,9 @@ internal static class Installer
             CreateLinuxDesktopEntries(target, desktopShortcut);
         }
 
-        Process.Start(new ProcessStartInfo(target) { UseShellExecute = false, WorkingDirectory = InstallDir });
+        // "--restarted" makes the installed copy wait for this one's mutex instead of handing its
+        // arguments back to it over the pipe.
+        Process.Start(new ProcessStartInfo(target) { UseShellExecute = false, WorkingDirectory = InstallDir, ArgumentList = { "--restarted" } });
     }
 
     /// <summary>
@@ -177,7 +178,7 @@ internal static class Installer
     {
         // Unlike the other platforms, there is no fallback copy here, so a missing manifest aborts
         // the install.
-        var update = (await LauncherSelfUpdater.CheckAsync(ct, force: true))
+        var update = (await LauncherSelfUpdater.CheckAsync(ct, anyVersion: true))
             ?? throw new InvalidOperationException(T.LauncherDownloadFailed.ToString());
         MacBundle.PrepareWorkDir();
         if (!await LauncherSelfUpdater.DownloadVerifiedAsync(update, MacBundle.DownloadZipPath, progress, ct))

@@ -1,5 +1,6 @@
 namespace AldeNia.Launcher;
 
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Media;
 

@@ -70,7 +70,7 @@ public partial class MainWindow : Window
         if (!flagCache.TryGetValue(code, out Bitmap? bitmap))
         {
             bitmap = new Bitmap(AssetLoader.Open(
-                new Uri($"avares://MiteRia/Assets/Flags/{code}.png")));
+                new Uri($"avares://AldeNiaLauncher/Assets/Flags/{code}.png")));
             flagCache[code] = bitmap;
         }
         return bitmap;

@@ -16,3 +16,10 @@ internal sealed record Manifest(
     [property: JsonPropertyName("version")] string Version,
     [property: JsonPropertyName("exe")] string Exe,
     [property: JsonPropertyName("files")] List<ManifestFile> Files);
+
+/// <summary>The signed description of the newest launcher build of one channel.</summary>
+internal sealed record LauncherManifest(
+    [property: JsonPropertyName("version")] string Version,
+    [property: JsonPropertyName("file")] string File,
+    [property: JsonPropertyName("size")] long Size,
+    [property: JsonPropertyName("sha256")] string Sha256);
