@@ -331,6 +331,8 @@ public partial class MainWindow : Window
         if (banned && !showingBan)
         {
             cts.Cancel();
+            // The probes run on cts too, and only a probe can see the ban lifted.
+            cts = new CancellationTokenSource();
             ShowBanned(status.Info!.BanReason);
         }
         else if (!banned && showingBan && status.Online && status.Info != null)

@@ -119,11 +119,10 @@ public sealed class GameServer : IAsyncDisposable
                 await tls.ShutdownAsync().ConfigureAwait(false);
             }
         }
-        catch (Exception e) when (e is IOException or SocketException or OperationCanceledException
-                                      or System.Security.Authentication.AuthenticationException or InvalidDataException
-                                      or EndOfStreamException or ObjectDisposedException)
+        catch (Exception e)
         {
-            // A client that went away or spoke something else: nothing to answer.
+            // A client that went away or spoke something else, or a store file broken by hand: this
+            // connection ends, the server goes on.
             Log?.Invoke("connection dropped: " + e.Message);
         }
     }

@@ -123,8 +123,9 @@ public sealed class LoginServer : IDisposable
             {
                 await HandleAsync(context);
             }
-            catch (Exception e) when (e is HttpListenerException or IOException)
+            catch (Exception e)
             {
+                // One bad request must not stop the service.
                 Log?.Invoke("request failed: " + e.Message);
             }
             finally
@@ -231,9 +232,9 @@ public sealed class LoginServer : IDisposable
     }
 
     private static string Page(string title, string body) =>
-        "<!doctype html><html lang=\"cs\"><head><meta charset=\"utf-8\"><title>" + WebUtility.HtmlEncode(title) +
+        "<!doctype html><html lang=\"cs\"><head><meta charset=\"utf-8\"><title>" + title +
         "</title><style>body{font-family:sans-serif;max-width:420px;margin:40px auto}.error{color:#c00}" +
-        "label,div{display:block;margin:12px 0}</style></head><body><h1>" + WebUtility.HtmlEncode(title) + "</h1>" +
+        "label,div{display:block;margin:12px 0}</style></head><body><h1>" + title + "</h1>" +
         body + "</body></html>";
 
     private static int FreeLoopbackPort()

@@ -71,7 +71,7 @@ internal static class Program
                     return Fail("Unknown command or wrong number of arguments.");
             }
         }
-        catch (Exception ex) when (ex is IOException or InvalidOperationException or ArgumentException or UnauthorizedAccessException)
+        catch (Exception ex)
         {
             Console.Error.WriteLine(ex.Message);
             return 1;

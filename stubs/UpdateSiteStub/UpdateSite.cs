@@ -237,7 +237,9 @@ public sealed class UpdateSite : IDisposable
                 return;
             }
         }
-        throw new InvalidOperationException($"No same-size wrong content found for blob {hash}.");
+        throw new InvalidOperationException(content.Length == 0
+            ? $"Blob {hash} is an empty file, which has no wrong content of the same size."
+            : $"No wrong content of the same packed size found for blob {hash}.");
     }
 
     /// <summary>The next answer for this blob announces its full length, then drops the connection after
