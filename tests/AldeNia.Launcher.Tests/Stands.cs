@@ -10,9 +10,11 @@ internal static class Stands
     public const string Root = "/tmp/aldenia-tests";
     private static GameServer? game;
     private static LoginServer? login;
+    private static UpdateSite? site;
 
     public static GameServer Game { get { Start(); return game!; } }
     public static LoginServer Login { get { Start(); return login!; } }
+    public static UpdateSite Site { get { Start(); return site!; } }
 
     private static void Start()
     {
@@ -27,9 +29,38 @@ internal static class Stands
             Environment.SetEnvironmentVariable("ALDENIA_GAME_SERVER", "127.0.0.1");
             Environment.SetEnvironmentVariable("ALDENIA_GAME_PORT", game.Port.ToString());
             Environment.SetEnvironmentVariable("ALDENIA_LOGIN_URL", login.BaseUrl);
+            site = new UpdateSite(Path.Combine(Root, "site"));
+            CopyGame(site.GameDir);
+            site.BuildGame("1.0.0", OperatingSystem.IsWindows() ? "GameStub.exe" : "GameStub");
+            site.Start();
+            Environment.SetEnvironmentVariable("ALDENIA_UPDATE_URL", site.BaseUrl);
+            Environment.SetEnvironmentVariable("ALDENIA_UPDATE_KEY", site.PublicKey);
+            // The stand-in game ends by itself a moment after it starts.
+            Environment.SetEnvironmentVariable("ALDENIA_GAME_SECONDS", "1");
             // The launcher sends the accepted terms with every login, as after setup.
             Installer.RecordTermsAccepted();
         }
+    }
+
+    /// <summary>The stand-in game's build output, as the folder the site serves.</summary>
+    private static void CopyGame(string target)
+    {
+        string dir = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, "AldeNia.sln"))) dir = Path.GetDirectoryName(dir)!;
+        string build = Directory.GetFiles(Path.Combine(dir, "stubs", "GameStub", "bin"), "GameStub.dll", SearchOption.AllDirectories)
+            .Select(Path.GetDirectoryName).OrderByDescending(d => File.GetLastWriteTimeUtc(Path.Combine(d!, "GameStub.dll"))).First()!;
+        Directory.CreateDirectory(target);
+        foreach (string file in Directory.GetFiles(build).Where(f => Path.GetFileName(f).StartsWith("GameStub")))
+            File.Copy(file, Path.Combine(target, Path.GetFileName(file)), true);
+    }
+
+    /// <summary>A registered account, logged in and remembered as after the login form.</summary>
+    public static async Task<string> LogInAsync()
+    {
+        string nick = await RegisterAsync();
+        var login = await GameServerClient.LauncherAuthAsync(new() { Username = nick, Password = "secret1" }, default);
+        LauncherSession.Set(login.SessionToken, nick, true);
+        return nick;
     }
 
     /// <summary>Lets the window's dispatcher run until the condition holds.</summary>
