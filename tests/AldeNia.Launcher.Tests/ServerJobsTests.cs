@@ -191,7 +191,7 @@ public class ServerJobsTests
     {
         // A server of its own, so the failures counted for this computer do not hold up other tests.
         await using var server = new GameServer(Stands.Game.DataDir);
-        server.Start();
+        await Task.Run(server.Start);
         Environment.SetEnvironmentVariable("ALDENIA_GAME_PORT", server.Port.ToString());
         try
         {

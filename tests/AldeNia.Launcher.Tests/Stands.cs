@@ -18,28 +18,32 @@ internal static class Stands
 
     private static void Start()
     {
+        // Started off the window's thread, so the servers' loops never wait for its dispatcher.
         if (game == null)
-        {
-            if (Directory.Exists(Root)) Directory.Delete(Root, true);
-            string data = Path.Combine(Root, "game-server");
-            game = new GameServer(data);
-            game.Start();
-            login = new LoginServer(data);
-            login.Start();
-            Environment.SetEnvironmentVariable("ALDENIA_GAME_SERVER", "127.0.0.1");
-            Environment.SetEnvironmentVariable("ALDENIA_GAME_PORT", game.Port.ToString());
-            Environment.SetEnvironmentVariable("ALDENIA_LOGIN_URL", login.BaseUrl);
-            site = new UpdateSite(Path.Combine(Root, "site"));
-            CopyGame(site.GameDir);
-            site.BuildGame("1.0.0", OperatingSystem.IsWindows() ? "GameStub.exe" : "GameStub");
-            site.Start();
-            Environment.SetEnvironmentVariable("ALDENIA_UPDATE_URL", site.BaseUrl);
-            Environment.SetEnvironmentVariable("ALDENIA_UPDATE_KEY", site.PublicKey);
-            // The stand-in game ends by itself a moment after it starts.
-            Environment.SetEnvironmentVariable("ALDENIA_GAME_SECONDS", "1");
-            // The launcher sends the accepted terms with every login, as after setup.
-            Installer.RecordTermsAccepted();
-        }
+            Task.Run(StartServers).Wait();
+    }
+
+    private static void StartServers()
+    {
+        if (Directory.Exists(Root)) Directory.Delete(Root, true);
+        string data = Path.Combine(Root, "game-server");
+        game = new GameServer(data);
+        game.Start();
+        login = new LoginServer(data);
+        login.Start();
+        Environment.SetEnvironmentVariable("ALDENIA_GAME_SERVER", "127.0.0.1");
+        Environment.SetEnvironmentVariable("ALDENIA_GAME_PORT", game.Port.ToString());
+        Environment.SetEnvironmentVariable("ALDENIA_LOGIN_URL", login.BaseUrl);
+        site = new UpdateSite(Path.Combine(Root, "site"));
+        CopyGame(site.GameDir);
+        site.BuildGame("1.0.0", OperatingSystem.IsWindows() ? "GameStub.exe" : "GameStub");
+        site.Start();
+        Environment.SetEnvironmentVariable("ALDENIA_UPDATE_URL", site.BaseUrl);
+        Environment.SetEnvironmentVariable("ALDENIA_UPDATE_KEY", site.PublicKey);
+        // The stand-in game ends by itself a moment after it starts.
+        Environment.SetEnvironmentVariable("ALDENIA_GAME_SECONDS", "1");
+        // The launcher sends the accepted terms with every login, as after setup.
+        Installer.RecordTermsAccepted();
     }
 
     /// <summary>The stand-in game's build output, as the folder the site serves.</summary>

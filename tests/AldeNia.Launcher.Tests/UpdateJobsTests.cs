@@ -97,7 +97,8 @@ public class UpdateJobsTests
         }
         finally
         {
-            site.Start();
+            // Off the window's thread, like the first start.
+            Task.Run(site.Start).Wait();
         }
     }
 
