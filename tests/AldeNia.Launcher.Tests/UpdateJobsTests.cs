@@ -28,9 +28,22 @@ public class UpdateJobsTests
         Assert.Equal("AldeNia v2.0.0", window.GameVersionText.Text);
 
         File.Delete(GameLog);
-        Click(window.ActionButton);
-        await Stands.Until(() => File.Exists(GameLog), 30);
-        await Stands.Until(() => WindowTests.Label(window.ActionButton) == T.Play.ToString(), 30);
+        LauncherLanguage.Set("cs");
+        // The game switches the language in its own settings; the launcher reads it back when it ends.
+        Environment.SetEnvironmentVariable("ALDENIA_GAME_SET_LANGUAGE", "de");
+        try
+        {
+            Click(window.ActionButton);
+            await Stands.Until(() => WindowTests.Label(window.ActionButton) == T.GameRunning.ToString(), 30);
+            await Stands.Until(() => WindowTests.Label(window.ActionButton) == T.Play.ToString(), 30);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("ALDENIA_GAME_SET_LANGUAGE", null);
+        }
+        Assert.Equal("de", LauncherLanguage.Current);
+        Assert.Equal(T.Play.In("de"), WindowTests.Label(window.ActionButton));
+        LauncherLanguage.Set("cs");
         using var line = JsonDocument.Parse(File.ReadAllLines(GameLog)[0]);
         Assert.Equal(Stands.Game.Store.FindAccount(nick)!.LastLaunchTicket, line.RootElement.GetProperty("ticket").GetString());
         Assert.Equal(LauncherPaths.HeartbeatPath, line.RootElement.GetProperty("heartbeat").GetString());
@@ -121,6 +134,117 @@ public class UpdateJobsTests
         {
             site.Required = null;
         }
+    }
+
+    [Fact]
+    public async Task AnUpdateWaitsForTheRunningGameToClose()
+    {
+        var site = Stands.Site;
+        site.BuildGame("3.0.0", "GameStub");
+        var updater = new GameUpdater();
+        await updater.UpdateAsync(await updater.FetchManifestAsync(default), default);
+        var start = new System.Diagnostics.ProcessStartInfo(Path.Combine(LauncherPaths.GameDir, "GameStub")) { Environment = { ["ALDENIA_GAME_SECONDS"] = "stay" } };
+        using var game = System.Diagnostics.Process.Start(start)!;
+        await Task.Delay(1000);
+        Assert.True(updater.IsInstalledGameRunning);
+
+        File.WriteAllText(Path.Combine(site.GameDir, "data.txt"), "while playing");
+        site.BuildGame("3.1.0", "GameStub");
+        bool held = false;
+        updater.GameRunningChanged += running => held |= running;
+        Task update = updater.UpdateAsync(await updater.FetchManifestAsync(default), default);
+        await Task.Delay(3000);
+        Assert.True(held);
+        Assert.False(update.IsCompleted);
+        game.Kill();
+        await update.WaitAsync(TimeSpan.FromSeconds(20));
+        Assert.Equal("while playing", File.ReadAllText(Path.Combine(LauncherPaths.GameDir, "data.txt")));
+    }
+
+    [AvaloniaFact]
+    public async Task SetupInstallsTheLauncherIntoTheUserFolderAndHandsOver()
+    {
+        var site = Stands.Site;
+        string build = Path.Combine(Stands.Root, "launcher-build");
+        File.WriteAllText(build, "#!/bin/sh\nexit 0\n");
+        site.PublishLauncher(build, "9.0.0", LauncherPaths.LauncherChannel);
+        string previous = LauncherPaths.GameDir;
+        var window = new MainWindow([]);
+        window.Show();
+        window.AcceptEulaCheck.IsChecked = true;
+        window.AcceptPrivacyCheck.IsChecked = true;
+        window.GameDirBox.Text = "games";
+        Click(window.InstallButton);
+        Assert.Equal(T.EnterFullPath.ToString(), window.SetupStatusText.Text);
+
+        string chosen = Path.Combine(Stands.Root, "Games", "AldeNia");
+        window.GameDirBox.Text = chosen;
+        bool closed = false;
+        window.Closed += (_, _) => closed = true;
+        Click(window.InstallButton);
+        await Stands.Until(() => closed, 30);
+        try
+        {
+            Assert.Equal(File.ReadAllText(build), File.ReadAllText(Installer.InstalledExe));
+            Assert.True(File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "applications", "aldenia.desktop")));
+            Assert.Equal(chosen, LauncherPaths.GameDir);
+            Assert.True(Installer.HasAcceptedCurrentTerms());
+        }
+        finally
+        {
+            LauncherPaths.GameDir = previous;
+            site.PublishLauncher(build, "1.0.0", LauncherPaths.LauncherChannel);
+        }
+    }
+
+    [AvaloniaFact]
+    public void ChangedTermsAreConfirmedWithContinueBeforeTheNormalStart()
+    {
+        _ = Stands.Site;
+        File.WriteAllText(Path.Combine(LauncherPaths.DataRoot, "terms_accepted.json"), """{"version":"2020-01-01.1"}""");
+        var window = new MainWindow(["--portable"]);
+        window.Show();
+        Assert.True(window.SetupPanel.IsVisible);
+        Assert.False(window.GameDirRow.IsVisible);
+        Assert.Equal(T.Continue.ToString(), WindowTests.Label(window.InstallButton));
+        Assert.StartsWith(T.TermsChanged.ToString(), window.SetupStatusText.Text);
+        window.AcceptEulaCheck.IsChecked = true;
+        window.AcceptPrivacyCheck.IsChecked = true;
+        Click(window.InstallButton);
+        Assert.True(Installer.HasAcceptedCurrentTerms());
+        Assert.True(window.MainPanel.IsVisible && !window.SetupPanel.IsVisible);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task UninstallIsRefusedWhileTheGameRunsThenRemovesGameAndLauncher()
+    {
+        await Stands.LogInAsync();
+        var site = Stands.Site;
+        site.BuildGame("4.0.0", "GameStub");
+        var updater = new GameUpdater();
+        await updater.UpdateAsync(await updater.FetchManifestAsync(default), default);
+        var window = new MainWindow(["--uninstall"]);
+        window.Show();
+        Assert.Equal(T.UninstallQuestion.ToString(), window.StatusText.Text);
+
+        var start = new System.Diagnostics.ProcessStartInfo(Path.Combine(LauncherPaths.GameDir, "GameStub")) { Environment = { ["ALDENIA_GAME_SECONDS"] = "stay" } };
+        using (var game = System.Diagnostics.Process.Start(start)!)
+        {
+            await Task.Delay(1000);
+            Click(window.ActionButton);
+            Assert.Equal(T.CloseGameFirst.ToString(), window.DetailText.Text);
+            game.Kill();
+            game.WaitForExit();
+        }
+        string gameDir = LauncherPaths.GameDir;
+        Click(window.ActionButton);
+        Assert.Equal(T.Uninstalled.ToString(), window.StatusText.Text);
+        Assert.False(Directory.Exists(gameDir));
+        Assert.False(Directory.Exists(LauncherPaths.DataRoot));
+        window.Close();
+        // The rest of the run goes on as after a new setup.
+        Installer.RecordTermsAccepted();
     }
 
     [Fact]
