@@ -161,6 +161,7 @@ public partial class MainWindow : Window
         LoginTabButton.Content = T.LoginTab.ToString();
         RegisterTabButton.Content = T.RegisterTab.ToString();
         RememberCheck.Content = T.RememberLogin.ToString();
+        DiscordOnlyHintText.Text = T.DiscordOnlyHint.ToString();
         NewsTitleText.Text = T.News.ToString();
         DevlogLinkButton.Content = T.FullDevlog.ToString();
         // No news has been shown yet, so the loading text is translated; otherwise the shown news
@@ -248,6 +249,7 @@ public partial class MainWindow : Window
             control.IsHitTestVisible = open;
             control.Focusable = open;
         }
+        DiscordOnlyHintText.IsVisible = !open;
         SwitchTab(registerTab);
     }
 
