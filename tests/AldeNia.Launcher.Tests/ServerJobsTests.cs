@@ -47,6 +47,8 @@ public class ServerJobsTests
         await Stands.Until(() => window.ServerStateText.Text == T.Online.ToString() && window.StatsCard.IsVisible);
         await Stands.Until(() => window.OnlineText.Text == (3 + Stands.Game.Store.Accounts().Count(a => a.Playing)).ToString());
         Assert.Equal(T.Online.ToString(), window.ServerListStateText.Text);
+        // Thousands are grouped with a space whatever the culture.
+        await Stands.Until(() => System.Text.RegularExpressions.Regex.IsMatch(window.RegisteredText.Text ?? "", @"^1 2\d\d$"));
         window.Close();
 
         Stands.Game.Store.SetMaintenance(true, 30);

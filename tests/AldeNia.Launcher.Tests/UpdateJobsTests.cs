@@ -76,6 +76,22 @@ public class UpdateJobsTests
         Assert.Equal("1.2.0", InstallState.Load().Version);
     }
 
+    [Fact]
+    public async Task IdenticalFilesDownloadOnce()
+    {
+        var site = Stands.Site;
+        File.WriteAllText(Path.Combine(site.GameDir, "copy1.txt"), "same bytes");
+        File.WriteAllText(Path.Combine(site.GameDir, "copy2.txt"), "same bytes");
+        string hash = site.BuildGame("1.6.0", "GameStub").Files.First(f => f.Path == "copy1.txt").Hash;
+        site.ClearRequests();
+        var updater = new GameUpdater();
+        await updater.UpdateAsync(await updater.FetchManifestAsync(default), default);
+        Assert.Single(site.BlobRequests(hash));
+        Assert.Equal("same bytes", File.ReadAllText(Path.Combine(LauncherPaths.GameDir, "copy2.txt")));
+        File.Delete(Path.Combine(site.GameDir, "copy1.txt"));
+        File.Delete(Path.Combine(site.GameDir, "copy2.txt"));
+    }
+
     [AvaloniaFact]
     public async Task ACutDownloadResumesWhereItStopped()
     {
