@@ -117,21 +117,29 @@ public sealed class LoginServer : IDisposable
             }
             catch (Exception e) when (e is HttpListenerException or ObjectDisposedException or InvalidOperationException)
             {
-                return;
+                // Stopped; otherwise only one connection failed, and the service goes on.
+                if (!listener.IsListening) return;
+                continue;
             }
-            try
-            {
-                await HandleAsync(context);
-            }
-            catch (Exception e)
-            {
-                // One bad request must not stop the service.
-                Log?.Invoke("request failed: " + e.Message);
-            }
-            finally
-            {
-                context.Response.Close();
-            }
+            // Each request on its own, so one that stalls does not hold up the next.
+            _ = Task.Run(() => ServeOneAsync(context));
+        }
+    }
+
+    private async Task ServeOneAsync(HttpListenerContext context)
+    {
+        try
+        {
+            await HandleAsync(context);
+        }
+        catch (Exception e)
+        {
+            // One bad request must not stop the service.
+            Log?.Invoke("request failed: " + e.Message);
+        }
+        finally
+        {
+            context.Response.Close();
         }
     }
 

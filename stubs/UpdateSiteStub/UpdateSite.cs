@@ -272,7 +272,8 @@ public sealed class UpdateSite : IDisposable
             }
             catch (Exception)
             {
-                return;   // Stop closed the listener
+                if (!from.IsListening) return;   // Stop closed the listener
+                continue;   // only one connection failed
             }
             _ = Task.Run(() => Answer(context));
         }

@@ -56,6 +56,7 @@ public class ClientJobsTests
     [AvaloniaFact]
     public async Task DiscordLoginRegistersAnUnknownIdentityThenLogsItIn()
     {
+        Stands.NewLogin();
         LauncherSession.Forget();
         InstallOpener();
         var window = Open();
@@ -80,7 +81,7 @@ public class ClientJobsTests
     [Fact]
     public async Task DiscordIdentityWithoutAccountRegistersThenLogsIn()
     {
-        _ = Stands.Game;
+        Stands.NewLogin();
         string name = "Ripley" + Environment.ProcessId;
         async Task<DiscordLogin.Result> Authorize()
         {

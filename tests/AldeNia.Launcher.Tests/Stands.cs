@@ -14,6 +14,20 @@ internal static class Stands
 
     public static GameServer Game { get { Start(); return game!; } }
     public static LoginServer Login { get { Start(); return login!; } }
+
+    /// <summary>A login service of its own for one test, on the shared ticket store.</summary>
+    public static LoginServer NewLogin()
+    {
+        Start();
+        Task.Run(() =>
+        {
+            login!.Dispose();
+            login = new LoginServer(game!.DataDir);
+            login.Start();
+        }).Wait();
+        Environment.SetEnvironmentVariable("ALDENIA_LOGIN_URL", login!.BaseUrl);
+        return login;
+    }
     public static UpdateSite Site { get { Start(); return site!; } }
 
     private static void Start()
