@@ -213,7 +213,7 @@ internal static class GameServerClient
             using var reader = new BinaryReader(new MemoryStream(payload));
             return read(reader);
         }
-        catch (Exception e) when (e is EndOfStreamException or IOException)
+        catch (IOException e)
         {
             throw new UnreachableException(T.ServerUnexpected.ToString(), e);
         }

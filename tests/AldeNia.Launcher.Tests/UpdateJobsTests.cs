@@ -317,8 +317,14 @@ public class UpdateJobsTests
     {
         Directory.CreateDirectory(LauncherPaths.LauncherDataDir);
         LauncherHeartbeat.Start();
-        await Task.Delay(2500);
-        string[] beat = File.ReadAllText(LauncherPaths.HeartbeatPath).Split(':');
+        // The file is rewritten every 2 s; a read in the middle of a write finds it empty.
+        string text = "";
+        for (int i = 0; i < 50 && !text.Contains(':'); i++)
+        {
+            await Task.Delay(100);
+            try { text = File.ReadAllText(LauncherPaths.HeartbeatPath); } catch (IOException) { }
+        }
+        string[] beat = text.Split(':');
         Assert.Equal(Environment.ProcessId.ToString(), beat[0]);
         Assert.True(long.Parse(beat[1]) >= 1);
     }
