@@ -509,6 +509,10 @@ public partial class MainWindow : Window
                 : "";
             ShowReadyLine(T.MaintenanceTitle.ToString(), T.MaintenancePlayAfter.ToString() + until);
         }
+        else if (readyLine is { } line)
+        {
+            ShowReadyLine(line.Status, line.Detail);
+        }
         else if (readyDetail != null)
         {
             ShowReadyLine(T.GameEnded.ToString(), readyDetail);
@@ -650,6 +654,7 @@ public partial class MainWindow : Window
         if (LauncherSession.IsLoggedIn && sessionCheckedThisRun)
         {
             ShowAccount();
+            pendingDetail = message ?? pendingDetail;
             return;
         }
         if (LauncherSession.IsLoggedIn)

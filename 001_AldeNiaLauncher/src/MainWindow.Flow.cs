@@ -102,8 +102,9 @@ public partial class MainWindow /* start-flow */
                 await LaunchGameAsync();
             }
         }
-        catch (OperationCanceledException)
+        catch (Exception) when (ct.IsCancellationRequested)
         {
+            // Whatever a cancelled step throws, the run that replaced this one owns the window.
         }
         catch (GameServerClient.UnreachableException)
         {
@@ -124,15 +125,14 @@ public partial class MainWindow /* start-flow */
         }
     }
 
-    /// <summary>PLAY with an optional line above it; without one the ready card decides.</summary>
+    /// <summary>PLAY with an optional line above it, kept while this ready card stands.</summary>
     private void Ready(string? status, string? detail)
     {
         SetFill(1);
         SetButton(ButtonAction.Play);
         readySince = DateTime.UtcNow;
+        readyLine = status == null ? null : (status, detail ?? string.Empty);
         RefreshReadyCard();
-        if (status != null)
-            ShowReadyLine(status, detail ?? string.Empty);
     }
 
     private void SetButton(ButtonAction a)
@@ -171,6 +171,13 @@ public partial class MainWindow /* start-flow */
         AnimateLiveStats();
         music.Ducked = action == ButtonAction.Running;
 
+        // Until a download runs, its speed is measured from now and from nothing.
+        if (updater.Phase != UpdatePhase.Downloading)
+        {
+            speed = 0;
+            lastBytes = 0;
+            lastSample = DateTime.UtcNow;
+        }
         if (action == ButtonAction.None && updater.Phase is UpdatePhase.Verifying or UpdatePhase.Downloading or UpdatePhase.Installing)
             ShowUpdateProgress();
 
@@ -261,6 +268,12 @@ public partial class MainWindow /* start-flow */
         // The game may have switched the language in its own settings.
         ReloadLanguageAfterGame();
         readyDetail = null;
+        // A ban shown while the game ran stays until a probe lifts it, which restarts the flow.
+        if (showingBan)
+        {
+            updateAfterGame = false;
+            return;
+        }
         if (updateAfterGame)
         {
             updateAfterGame = false;

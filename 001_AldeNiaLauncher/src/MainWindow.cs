@@ -66,6 +66,7 @@ public partial class MainWindow : Window
 
     private GameServerClient.ServerStatus serverStatus;
     private string readyDetail;
+    private (string Status, string Detail)? readyLine;
 
     private TaskCompletionSource loginDone;
     private bool registerTab;

@@ -186,6 +186,8 @@ public class ClientJobsTests
         Forward("--message", "%%%");
         Forward("--message");
         Assert.Equal("Kicked: AFK", Message());
+        // The flow that the game's arguments restarted shows the message on the ready card.
+        await Stands.Until(() => window.StatusText.Text == T.GameEnded.ToString() && window.DetailText.Text == "Kicked: AFK", 60);
 
         Forward("--logout");
         Assert.False(LauncherSession.IsLoggedIn);

@@ -147,16 +147,28 @@ public class ServerJobsTests
     [AvaloniaFact]
     public async Task BanShowsTheReasonCentredAndItsLiftRestartsTheFlow()
     {
-        string nick = await Stands.RegisterAsync();
-        var login = await Auth(new() { Username = nick, Password = "secret1" });
-        LauncherSession.Set(login.SessionToken, nick, true);
-        Stands.Game.Store.Ban(nick, "Cheating in the arena");
+        string nick = await Stands.LogInAsync();
         var window = Open();
+        await Stands.Until(() => WindowTests.Label(window.ActionButton) == T.Play.ToString(), 60);
+        Environment.SetEnvironmentVariable("ALDENIA_GAME_SECONDS", "stay");
+        Click(window.ActionButton);
+        await Stands.Until(() => WindowTests.Label(window.ActionButton) == T.GameRunning.ToString(), 30);
+        Environment.SetEnvironmentVariable("ALDENIA_GAME_SECONDS", "1");
+        Stands.Game.Store.Ban(nick, "Cheating in the arena");
         await Stands.Until(() => window.StatusText.Text == T.AccessBanned.ToString() && !window.NewsCard.IsVisible, 30);
+        // The ban view outlasts the game it interrupted.
+        foreach (var game in System.Diagnostics.Process.GetProcessesByName("GameStub"))
+            game.Kill();
+        DateTime settled = DateTime.UtcNow.AddSeconds(2);
+        await Stands.Until(() => DateTime.UtcNow > settled);
         Assert.Equal(T.UninstallGame.ToString(), WindowTests.Label(window.ActionButton));
         var runs = window.DetailText.Inlines!.OfType<Run>().Select(r => r.Text).ToList();
         Assert.Equal([GameServerStore.BanHeading, "Cheating in the arena"], runs);
+        window.Close();
 
+        // The next start shows it again for this device, and its lift restarts the flow.
+        window = Open();
+        await Stands.Until(() => window.StatusText.Text == T.AccessBanned.ToString(), 30);
         Stands.Game.Store.Unban(nick);
         await Stands.Until(() => window.LoginView.IsVisible && window.NewsCard.IsVisible, 30);
         window.Close();
