@@ -69,7 +69,17 @@ internal static class DiscordLogin
                     client.SendTimeout = 5000;
                     var stream = client.GetStream();
 
-                    var requestLine = ReadRequestLine(stream);
+                    string requestLine;
+                    try
+                    {
+                        requestLine = ReadRequestLine(stream);
+                    }
+                    catch (IOException)
+                    {
+                        // A browser's idle connection that sends nothing is dropped, and the wait
+                        // for the callback goes on.
+                        continue;
+                    }
                     var target = requestLine.Split(' ');
                     var path = target.Length >= 2 ? target[1] : string.Empty;
 

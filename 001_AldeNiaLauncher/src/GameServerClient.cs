@@ -86,6 +86,12 @@ internal static class GameServerClient
                 // who must dispose it.
                 client.Dispose();
             }
+            catch
+            {
+                // A cancelled attempt disposes its client too.
+                client.Dispose();
+                throw;
+            }
         }
 
         // The last address's error is rethrown; the fallback exception applies only if no
@@ -213,7 +219,7 @@ internal static class GameServerClient
             using var reader = new BinaryReader(new MemoryStream(payload));
             return read(reader);
         }
-        catch (IOException e)
+        catch (Exception e) when (e is IOException or FormatException)
         {
             throw new UnreachableException(T.ServerUnexpected.ToString(), e);
         }

@@ -184,5 +184,12 @@ public partial class MainWindow : Window
         catch (OperationCanceledException)
         {
         }
+        catch (Exception ex)
+        {
+            // Any other failure leaves the panel usable again instead of escaping this handler.
+            SetRegisterBusy(false);
+            RegisterStatusText.Foreground = Brush.Parse("#FF8A8A");
+            RegisterStatusText.Text = ex.Message;
+        }
     }
 }

@@ -620,10 +620,14 @@ namespace AldeNia.Shared.Protocol
         public static SellItems ReadFrom(BinaryReader reader)
         {
             var m = new SellItems();
-            // At most 200 ids are read. A zero or negative count gives an empty list.
-            int count = Math.Min(reader.ReadInt32(), 200);
+            // At most 200 ids are kept. A zero or negative count gives an empty list.
+            int sent = reader.ReadInt32();
+            int count = Math.Min(sent, 200);
             for (int i = 0; i < count; i++)
                 m.InventoryItemIds.Add(reader.ReadInt64());
+            // Ids past the limit are read past, so Confirm is read from its own byte.
+            for (int i = count; i < sent; i++)
+                reader.ReadInt64();
             m.Confirm = reader.ReadBoolean();
             return m;
         }

@@ -260,13 +260,13 @@ namespace AldeNia.Shared.Protocol
                 data.OwnedShips = ReadItems(reader);
             }
             // Newer fields: an older server build simply stops the payload here.
-            if (reader.BaseStream.Position < reader.BaseStream.Length)
+            if (reader.BaseStream.CanSeek && reader.BaseStream.Position < reader.BaseStream.Length)
             {
                 data.PetDamageBonusPerLevel = reader.ReadSingle();
                 data.PetHpBonusPerLevel = reader.ReadSingle();
             }
             // The record list and the UpgradeTable are one group: both are present or both absent.
-            if (reader.BaseStream.Position < reader.BaseStream.Length)
+            if (reader.BaseStream.CanSeek && reader.BaseStream.Position < reader.BaseStream.Length)
             {
                 int ids = reader.ReadInt32();
                 for (int i = 0; i < ids; i++)
@@ -280,7 +280,7 @@ namespace AldeNia.Shared.Protocol
             }
             // The pet level and slot counts are one group of 4 + 1 + 1 = 6 bytes. When the group
             // is absent, the property defaults remain.
-            if (reader.BaseStream.Position < reader.BaseStream.Length)
+            if (reader.BaseStream.CanSeek && reader.BaseStream.Position < reader.BaseStream.Length)
             {
                 data.PetLevel = reader.ReadInt32();
                 data.PetSlotsOpenAtStart = reader.ReadByte();

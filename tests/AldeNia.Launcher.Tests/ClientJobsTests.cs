@@ -83,14 +83,20 @@ public class ClientJobsTests
     {
         Stands.NewLogin();
         string name = "Ripley" + Environment.ProcessId;
-        async Task<DiscordLogin.Result> Authorize()
+        async Task<DiscordLogin.Result> Authorize(bool idleFirst = false)
         {
             // The page is submitted as the browser would, and its own failure is what the test reports.
             Task page = Task.CompletedTask;
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+            // A browser may first open a connection to the loopback port that sends nothing.
+            using var idle = new System.Net.Sockets.TcpClient();
             try
             {
-                return await DiscordLogin.RunAsync(url => page = Task.Run(() => Stands.Login.AuthorizeAsync(url, name)), timeout.Token);
+                return await DiscordLogin.RunAsync(url =>
+                {
+                    if (idleFirst) idle.Connect(System.Net.IPAddress.Loopback, int.Parse(url[(url.LastIndexOf(':') + 1)..]));
+                    page = Task.Run(() => Stands.Login.AuthorizeAsync(url, name));
+                }, timeout.Token);
             }
             finally
             {
@@ -98,7 +104,7 @@ public class ClientJobsTests
             }
         }
 
-        var first = await Authorize();
+        var first = await Authorize(idleFirst: true);
         var unknown = await GameServerClient.LauncherAuthAsync(new() { DiscordTicket = first.Ticket, DiscordVerifier = first.Verifier }, default);
         Assert.True(unknown.DiscordNotLinked);
         Assert.Equal(name, unknown.DiscordName);

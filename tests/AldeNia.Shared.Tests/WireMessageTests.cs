@@ -103,6 +103,29 @@ public class WireMessageTests
     }
 
     [Fact]
+    public void SellItemsPastTheLimitKeepTheirOwnConfirm()
+    {
+        var sale = new SellItems { InventoryItemIds = Enumerable.Range(1, 201).Select(i => (long)i).ToList(), Confirm = false };
+        using var stream = new MemoryStream(Write(sale));
+        var read = SellItems.ReadFrom(new BinaryReader(stream));
+        Assert.Equal((200, false), (read.InventoryItemIds.Count, read.Confirm));
+        Assert.Equal(stream.Length, stream.Position);
+    }
+
+    [Fact]
+    public void EquipmentDataFromANetworkLikeStreamSkipsTheOptionalGroups()
+    {
+        var sent = new EquipmentData { ActiveConfiguration = 2, PetLevel = 9 };
+        sent.Materials.Add(new InventoryItemEntry { Id = 5, Name = "Ore", Quantity = 40 });
+        using var pipe = new System.IO.Pipes.AnonymousPipeServerStream(System.IO.Pipes.PipeDirection.Out);
+        using var network = new System.IO.Pipes.AnonymousPipeClientStream(System.IO.Pipes.PipeDirection.In, pipe.ClientSafePipeHandle);
+        pipe.Write(Write(sent));
+        var read = EquipmentData.ReadFrom(new BinaryReader(network));
+        var blank = new EquipmentData();
+        Assert.Equal(("Ore", 40, blank.ActiveConfiguration, blank.PetLevel), (read.Materials.Single().Name, read.Materials[0].Quantity, read.ActiveConfiguration, read.PetLevel));
+    }
+
+    [Fact]
     public void LauncherAuthRequestWithoutDeviceTermsAndLanguage()
     {
         var m = ReadShort(w =>
