@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using Avalonia.Controls;
@@ -89,12 +91,12 @@ public class ClientJobsTests
             Task page = Task.CompletedTask;
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30));
             // A browser may first open a connection to the loopback port that sends nothing.
-            using var idle = new System.Net.Sockets.TcpClient();
+            using var idle = new TcpClient();
             try
             {
                 return await DiscordLogin.RunAsync(url =>
                 {
-                    if (idleFirst) idle.Connect(System.Net.IPAddress.Loopback, int.Parse(url[(url.LastIndexOf(':') + 1)..]));
+                    if (idleFirst) idle.Connect(IPAddress.Loopback, int.Parse(url[(url.LastIndexOf(':') + 1)..]));
                     page = Task.Run(() => Stands.Login.AuthorizeAsync(url, name));
                 }, timeout.Token);
             }

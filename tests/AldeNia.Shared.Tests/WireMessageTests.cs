@@ -1,3 +1,4 @@
+using System.IO.Pipes;
 using System.Reflection;
 using AldeNia.Shared.Protocol;
 
@@ -117,8 +118,8 @@ public class WireMessageTests
     {
         var sent = new EquipmentData { ActiveConfiguration = 2, PetLevel = 9 };
         sent.Materials.Add(new InventoryItemEntry { Id = 5, Name = "Ore", Quantity = 40 });
-        using var pipe = new System.IO.Pipes.AnonymousPipeServerStream(System.IO.Pipes.PipeDirection.Out);
-        using var network = new System.IO.Pipes.AnonymousPipeClientStream(System.IO.Pipes.PipeDirection.In, pipe.ClientSafePipeHandle);
+        using var pipe = new AnonymousPipeServerStream(PipeDirection.Out);
+        using var network = new AnonymousPipeClientStream(PipeDirection.In, pipe.ClientSafePipeHandle);
         pipe.Write(Write(sent));
         var read = EquipmentData.ReadFrom(new BinaryReader(network));
         var blank = new EquipmentData();
