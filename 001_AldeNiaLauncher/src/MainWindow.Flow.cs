@@ -6,7 +6,7 @@ using AldeNia.Shared.Protocol;
 
 namespace AldeNia.Launcher;
 
-public partial class MainWindow /* start-flow */
+public partial class MainWindow
 {
     /// <summary>
     /// The whole start: launcher update, login, game manifest and required version, game update,

@@ -17,7 +17,7 @@ using AldeNia.Shared.Protocol;
 
 namespace AldeNia.Launcher;
 
-public partial class MainWindow /* updates */
+public partial class MainWindow
 {
     private void ShowStatusView()
     {
@@ -38,7 +38,7 @@ public partial class MainWindow /* updates */
     };
 }
 
-public partial class MainWindow /* login-and-register */
+public partial class MainWindow
 {
     private void ShowAccount()
     {
@@ -306,7 +306,7 @@ public partial class MainWindow /* login-and-register */
     }
 }
 
-public partial class MainWindow /* game-action */
+public partial class MainWindow
 {
     /// <summary>
     /// Shows a transient unavailable state without permanently replacing
@@ -338,7 +338,7 @@ public partial class MainWindow /* game-action */
     }
 }
 
-public partial class MainWindow /* session-actions */
+public partial class MainWindow
 {
     private void OnLogoutClicked(object? sender, Avalonia.Interactivity.RoutedEventArgs e)
     {
@@ -353,7 +353,7 @@ public partial class MainWindow /* session-actions */
     }
 }
 
-public partial class MainWindow /* readiness-presence */
+public partial class MainWindow
 {
     /// <summary>
     /// Applies the optional live counters, presence and profile of a status
@@ -411,7 +411,7 @@ public partial class MainWindow /* readiness-presence */
     }
 }
 
-public partial class MainWindow /* counter-animation */
+public partial class MainWindow
 {
     /// <summary>
     /// The launcher only retains the current and previous value so the digits can
@@ -482,7 +482,7 @@ public partial class MainWindow /* counter-animation */
     }
 }
 
-public partial class MainWindow /* shared-assets */
+public partial class MainWindow
 {
     /// <summary>
     /// Loads an asset image once and keeps it cached for the lifetime of the
