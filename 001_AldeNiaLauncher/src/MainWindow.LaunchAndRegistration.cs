@@ -57,11 +57,7 @@ public partial class MainWindow : Window
                     SetFill(1);
                     SetButton(ButtonAction.Play);
                     readySince = DateTime.UtcNow;
-                    // The status is copied, changed and assigned back, which is needed if
-                    // serverStatus is a struct.
-                    var status = serverStatus;
-                    status.Maintenance = true;
-                    serverStatus = status;
+                    serverStatus.Maintenance = true;
                     RefreshReadyCard();
                     FlashUnavailable();
                     return;

@@ -38,8 +38,7 @@ public partial class MainWindow : Window
         Topmost = false;
         // The action is read before ApplyLaunchArgs, so the decision below depends on the state
         // the window was in when the arguments arrived.
-        ButtonAction before = action;
-        bool wasRunningGame = before is ButtonAction.Play or ButtonAction.Retry
+        bool wasRunningGame = action is ButtonAction.Play or ButtonAction.Retry
             or ButtonAction.Running or ButtonAction.Elsewhere;
         ApplyLaunchArgs(forwarded);
         // When the launcher was still installing, logging in or showing a ban, the new arguments
@@ -58,13 +57,7 @@ public partial class MainWindow : Window
 
     private static Bitmap Flag(string language)
     {
-        // Both switch arms return the label unchanged, so the flag asset name is always whatever
-        // FlagLabel returns.
-        string code = GameLanguage.FlagLabel(language) switch
-        {
-            "EU" => "EU",
-            { } label => label,
-        };
+        string code = GameLanguage.FlagLabel(language);
         // Bitmaps are cached per flag code, so rebuilding the language list on every language
         // change opens each asset only once.
         if (!flagCache.TryGetValue(code, out Bitmap? bitmap))
@@ -123,14 +116,12 @@ public partial class MainWindow : Window
                 Foreground = Brush.Parse("#EAF3FF"), VerticalAlignment = VerticalAlignment.Center,
             });
             row.Content = content;
-            // A local copy of the loop variable is captured, so each row sets its own language.
-            string picked = language;
             row.Click += delegate
             {
                 LanguageButton.Flyout?.Hide();
                 // Set is expected to raise LauncherLanguage.Changed, which runs ApplyLanguage and
                 // rebuilds this list.
-                LauncherLanguage.Set(picked);
+                LauncherLanguage.Set(language);
             };
             LanguageList.Children.Add(row);
         }
