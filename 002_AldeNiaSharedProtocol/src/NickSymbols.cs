@@ -58,7 +58,7 @@ public static class NickSymbols
     /// </summary>
     public static string? ValidateClanTag(string tag)
     {
-        if (tag.Length < 2 || tag.Length > 5)
+        if (tag.Length < ClanRules.TagMinLength || tag.Length > ClanRules.TagMaxLength)
             return "Tag musí mít 2-5 znaků.";
 
         int plain = 0;
