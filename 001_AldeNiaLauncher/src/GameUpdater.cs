@@ -634,9 +634,9 @@ internal sealed class GameUpdater
         // Removed so a message meant for the launcher is not inherited by the game from this
         // process's environment.
         info.Environment.Remove("ALDENIA_LAUNCHER_MESSAGE");
-        info.Environment["ALDENIA_LAUNCHER_HEARTBEAT"] = LauncherPaths.HeartbeatPath;
-        info.Environment["ALDENIA_LANGUAGE"] = LauncherLanguage.Current;
-        info.Environment["ALDENIA_LANGUAGE_FILE"] = LauncherLanguage.FilePath;
+        info.Environment[LauncherHeartbeat.EnvVar] = LauncherPaths.HeartbeatPath;
+        info.Environment[LauncherLanguage.EnvLanguage] = LauncherLanguage.Current;
+        info.Environment[LauncherLanguage.EnvLanguageFile] = LauncherLanguage.FilePath;
 
         return Process.Start(info)!;
     }

@@ -65,7 +65,6 @@ internal static class Installer
         // Folder names match case-insensitively. The default-dir check compares full paths
         // ordinally off Windows, where file systems are usually case-sensitive.
         return name.Equals(GameFolderName, StringComparison.OrdinalIgnoreCase)
-            || name.Equals("AldeNia", StringComparison.OrdinalIgnoreCase)
             || string.Equals(Path.GetFullPath(d), Path.GetFullPath(LauncherPaths.DefaultGameDir),
                              OperatingSystem.IsWindows() ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal)
                 ? d

@@ -222,7 +222,7 @@ public partial class MainWindow : Window
             versionClicks = 0;
             versionClickStart = now;
         }
-        if (++versionClicks >= 5)
+        if (++versionClicks >= ManualLoginClicks)
         {
             manualLoginUnlocked = true;
             ApplyManualLoginLock();
@@ -731,7 +731,7 @@ public partial class MainWindow : Window
 
     private static bool IsMaintenance(LauncherAuthResult result)
     {
-        return result.ErrorCode == "maintenance" || result.ErrorMessage == MaintenanceText;
+        return result.ErrorCode == AuthErrorCodes.Maintenance || result.ErrorMessage == MaintenanceText;
     }
 
     private static bool IsLoginRejection(string message)
