@@ -80,8 +80,8 @@ internal static class DiscordLogin
                         // for the callback goes on.
                         continue;
                     }
-                    var target = requestLine.Split(' ');
-                    var path = target.Length >= 2 ? target[1] : string.Empty;
+                    var parts = requestLine.Split(' ');
+                    var path = parts.Length >= 2 ? parts[1] : string.Empty;
 
                     // Other requests, such as a favicon fetch, get a 404 and the loop keeps
                     // waiting.

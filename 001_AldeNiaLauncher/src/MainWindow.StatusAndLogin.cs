@@ -38,12 +38,12 @@ public partial class MainWindow : Window
         Topmost = false;
         // The action is read before ApplyLaunchArgs, so the decision below depends on the state
         // the window was in when the arguments arrived.
-        bool wasRunningGame = action is ButtonAction.Play or ButtonAction.Retry
+        bool flowFinished = action is ButtonAction.Play or ButtonAction.Retry
             or ButtonAction.Running or ButtonAction.Elsewhere;
         ApplyLaunchArgs(forwarded);
         // When the launcher was still installing, logging in or showing a ban, the new arguments
         // are only stored and the running flow is left alone.
-        if (!wasRunningGame)
+        if (!flowFinished)
         {
             return;
         }
@@ -284,7 +284,7 @@ public partial class MainWindow : Window
         // The label is matched ordinally. Text before "Důvod: " becomes the heading, and text
         // after it becomes the reason.
         int reasonAt = text.IndexOf(reasonLabel, StringComparison.Ordinal);
-        int break2 = text.IndexOf('\n');
+        int lineBreak = text.IndexOf('\n');
         string head;
         string reason;
         if (reasonAt >= 0)
@@ -292,10 +292,10 @@ public partial class MainWindow : Window
             head = text.Substring(0, reasonAt).Trim();
             reason = text.Substring(reasonAt + reasonLabel.Length).Trim();
         }
-        else if (break2 >= 0)
+        else if (lineBreak >= 0)
         {
-            head = text.Substring(0, break2).Trim();
-            reason = text.Substring(break2 + 1).Trim();
+            head = text.Substring(0, lineBreak).Trim();
+            reason = text.Substring(lineBreak + 1).Trim();
         }
         else
         {
