@@ -154,7 +154,7 @@ public class AsteroidLayoutMessage : IWireMessage
     /// The MapId of the layout. Spots keep their order on the wire.
     /// </summary>
     public string MapId { get; set; } = string.Empty;
-    public List<AldeNia.Shared.Simulation.AsteroidSpot> Spots { get; set; } = new();
+    public List<AsteroidSpot> Spots { get; set; } = new();
 
     public void WriteTo(BinaryWriter writer)
     {
@@ -183,7 +183,7 @@ public class AsteroidLayoutMessage : IWireMessage
         int n = reader.ReadInt32();
         for (int i = 0; i < n; i++)
         {
-            result.Spots.Add(new AldeNia.Shared.Simulation.AsteroidSpot
+            result.Spots.Add(new AsteroidSpot
             {
                 Id = reader.ReadInt32(),
                 X = reader.ReadSingle(),
